@@ -461,7 +461,7 @@ namespace AlviVan
         /// <summary>
         /// Z keeps its default because an OpenCV Point carries only two coordinates.
         /// </summary>
-        public HPoint(Point point)
+        public HPoint(OpenCvSharp.Point point)
         {
             Type = "HPoint";
             X = point.X;
