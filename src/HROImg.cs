@@ -188,11 +188,10 @@ namespace AlviVan
         public double Radius2 = 100;
         public double StartPhi = 0;
         /// <summary>
-        /// This default of 360 is in the same field that StartAngle and EndAngle read as radians,
-        /// and the constructor's default is Math.PI, so the two construction paths give different
-        /// arcs.
+        /// The whole ellipse, in radians; the constructor's default is Math.PI, so the two
+        /// construction paths give different arcs.
         /// </summary>
-        public double EndPhi = 360;
+        public double EndPhi = 2 * Math.PI;
 
 
         public HEllipse()
@@ -432,10 +431,8 @@ namespace AlviVan
         public HLine(HPoint point, double phi = 0)
         {
             Type = "HLine";
-            // X takes Row and Y takes Column here, which is the reverse of the mapping HSegment
-            // and HPoint use.
-            X = point.Row;
-            Y = point.Column;
+            X = point.Column;
+            Y = point.Row;
             Phi = phi;
         }
 
@@ -468,14 +465,12 @@ namespace AlviVan
             Y = point.Y;
         }
 
-        /// <summary>
-        /// Only X and Y are copied; Z from the source point is not carried over.
-        /// </summary>
         public HPoint(HPoint point)
         {
             Type = "HPoint";
             X = point.X;
             Y = point.Y;
+            Z = point.Z;
         }
 
         public HObject GetHObject()
