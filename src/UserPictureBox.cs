@@ -59,6 +59,7 @@ namespace AlviVan
                         if (value != null)
                         {
                             // 设置新图像并更新显示
+                            _currentImage = value;
                             SetBackImage(value);
                         }
 
