@@ -165,10 +165,11 @@ namespace AlviVan
         {
             try
             {
-                HOperatorSet.GenCircle(out HObject hObject, Row, Column, Radius);
+                HOperatorSet.GenCircle(out HObject region, Row, Column, Radius);
                 // Converts the filled circle region into its border contour, including hole
                 // borders, for display as an outline.
-                HOperatorSet.GenContourRegionXld(hObject, out hObject, "border_holes");
+                HOperatorSet.GenContourRegionXld(region, out HObject hObject, "border_holes");
+                region.Dispose();
                 return hObject;
             }
             catch

@@ -1,7 +1,9 @@
 // Stand-in for HALCON's .NET interface: HObject, the iconic objects that an operator made.
+using System;
+
 namespace HalconDotNet
 {
-    public class HObject
+    public class HObject : IDisposable
     {
         /// <summary>
         /// One array for each object: a region's pixels, or an XLD contour's points in order.
@@ -13,6 +15,13 @@ namespace HalconDotNet
         {
             Rows = rows;
             Columns = columns;
+        }
+
+        /// <summary>
+        /// Managed arrays need no release here; HALCON frees the object's native memory.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }
