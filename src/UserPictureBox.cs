@@ -208,7 +208,7 @@ namespace AlviVan
         /// <summary>
         /// 释放控件资源，包括画刷和矩阵
         /// </summary>
-        public new void Dispose()
+        protected override void Dispose(bool disposing)
         {
             // 释放TextureBrush
             tBrushDispose();
@@ -216,13 +216,11 @@ namespace AlviVan
             // 释放矩阵资源
             if (_zoomMatrix != null)
             {
-                // Because the class lists IDisposable again, this method runs when called through
-                // a UserPictureBox or IDisposable reference. A call typed as Control reaches
-                // Control.Dispose instead.
+                // Control.Dispose and a parent that disposes its controls both reach this override.
                 _zoomMatrix.Dispose();
                 _zoomMatrix = null;
             }
-            base.Dispose();
+            base.Dispose(disposing);
         }
         #endregion
 
@@ -273,7 +271,7 @@ namespace AlviVan
             }
             catch
             {
-
+                _mEnable = true;
             }
         }
         #endregion
@@ -320,6 +318,7 @@ namespace AlviVan
         /// </summary>
         protected virtual void NormalMatrix()
         {
+            _zoomMatrix?.Dispose();
             _zoomMatrix = new System.Drawing.Drawing2D.Matrix();
         }
         #endregion
