@@ -391,8 +391,8 @@ namespace AlviVan
                 {
                     // Angle of the segment against the horizontal axis in radians, as computed by
                     // HALCON; on failure 0 is returned, the same value as a horizontal segment.
-                    HOperatorSet.AngleLx(BeginRow, BeginColumn, EndRow, EndColumn, out HTuple Ro);
-                    return Ro.D;
+                    HOperatorSet.AngleLx(BeginRow, BeginColumn, EndRow, EndColumn, out HTuple angle);
+                    return angle.D;
                 }
                 catch { return 0; }
             }
