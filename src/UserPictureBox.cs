@@ -188,7 +188,7 @@ namespace AlviVan
             this.MouseEnter += _ctrl_MouseEnter;
             this.MouseWheel += _ctrl_MouseWheel;
             this.Paint += _ctrl_Paint;
-            this.MouseDoubleClick += _ctrl_MouseDoubleDown; ;
+            this.MouseDoubleClick += _ctrl_MouseDoubleClick;
         }
         #endregion
 
@@ -415,7 +415,7 @@ namespace AlviVan
         /// <summary>
         /// 双击重新加载图像
         /// </summary>
-        private void _ctrl_MouseDoubleDown(object sender, MouseEventArgs e)
+        private void _ctrl_MouseDoubleClick(object sender, MouseEventArgs e)
         {
             if (_mEnable && _currentImage != null)
             {
