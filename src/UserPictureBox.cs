@@ -26,11 +26,10 @@ namespace AlviVan
         /// </summary>
         public UserPictureBox(Control parent)
         {
-            Point location = Point.Empty;
             Size size = parent.ClientSize;
             _zoomMatrix = new System.Drawing.Drawing2D.Matrix();
             _rect = new Rectangle(0, 0, size.Width, size.Height);
-            Location = location;
+            Location = Point.Empty;
             Size = size;
             SizeMode = PictureBoxSizeMode.Zoom;
             this.parent = parent;
@@ -243,17 +242,8 @@ namespace AlviVan
                     _imgWidth = img.Width;
                     _imgHeight = img.Height;
 
-                    // 处理图像DPI
-                    if (img.VerticalResolution != 96f || img.HorizontalResolution != 96f)
-                    {
-                        using (var tmp = new Bitmap(img))
-                        {
-                            // Clamp keeps the brush from repeating the image outside its own
-                            // bounds.
-                            _tBrush = new TextureBrush(img, System.Drawing.Drawing2D.WrapMode.Clamp);
-                        }
-                    }
-                    else _tBrush = new TextureBrush(img, System.Drawing.Drawing2D.WrapMode.Clamp); ;
+                    // Clamp keeps the brush from repeating the image outside its own bounds.
+                    _tBrush = new TextureBrush(img, System.Drawing.Drawing2D.WrapMode.Clamp);
                 }
                 else
                 {
