@@ -209,15 +209,18 @@ namespace AlviVan
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            // 释放TextureBrush
-            tBrushDispose();
-
-            // 释放矩阵资源
-            if (_zoomMatrix != null)
+            // Control.Dispose and a parent that disposes its controls both reach this override.
+            if (disposing)
             {
-                // Control.Dispose and a parent that disposes its controls both reach this override.
-                _zoomMatrix.Dispose();
-                _zoomMatrix = null;
+                // 释放TextureBrush
+                tBrushDispose();
+
+                // 释放矩阵资源
+                if (_zoomMatrix != null)
+                {
+                    _zoomMatrix.Dispose();
+                    _zoomMatrix = null;
+                }
             }
             base.Dispose(disposing);
         }
